@@ -64,7 +64,7 @@ namespace Prilelix
 
                 connection = cf.CreateConnection();
 
-                connection.ConnectionShutdown += new RabbitMQ.Client.Events.ConnectionShutdownEventHandler(connection_ConnectionShutdown);
+                connection.ConnectionShutdown += new EventHandler<ShutdownEventArgs>(connection_ConnectionShutdown);
 
                 channel = connection.CreateModel();
                 
@@ -82,7 +82,7 @@ namespace Prilelix
             }
         }
 
-        void connection_ConnectionShutdown(IConnection connection, ShutdownEventArgs reason)
+        void connection_ConnectionShutdown(object connection, ShutdownEventArgs reason)
         {
             if (onDisconnect != null)
             {
@@ -139,6 +139,8 @@ namespace Prilelix
                 }
             }
 
+            public event EventHandler<ConsumerEventArgs> ConsumerCancelled;
+
             public void HandleBasicCancel(string consumerTag)
             {
             }
@@ -151,16 +153,16 @@ namespace Prilelix
             {
             }
 
-            public void HandleBasicDeliver(string consumerTag, ulong deliveryTag, bool redelivered, string exchange, string routingKey, IBasicProperties properties, byte[] body)
+            public void HandleBasicDeliver(string consumerTag, ulong deliveryTag, bool redelivered, string exchange, string routingKey, IBasicProperties properties, ReadOnlyMemory<byte> body)
             {
                 if (amqpClient.onConsume != null)
                 {
-                    amqpClient.onConsume(queueName, body);
+                    amqpClient.onConsume(queueName, body.ToArray());
                 }
                 amqpClient.channel.BasicAck(deliveryTag, false);
             }
 
-            public void HandleModelShutdown(IModel model, ShutdownEventArgs reason)
+            public void HandleModelShutdown(object model, ShutdownEventArgs reason)
             {
                 if (amqpClient.onConsumeFinish != null)
                 {
@@ -223,7 +225,7 @@ namespace Prilelix
                 lock (channel)
                 {
                     IBasicProperties messageProperty = channel.CreateBasicProperties();
-                    messageProperty.SetPersistent(true);
+                    messageProperty.Persistent = true;
                     channel.BasicPublish(exchageName, routingKey, messageProperty, data);
                 }
                 if (onSendResult != null)
@@ -252,7 +254,7 @@ namespace Prilelix
                         channel.QueueBind(queueName, exchageName, routingKey);
                     }
                     IBasicProperties messageProperty = channel.CreateBasicProperties();
-                    messageProperty.SetPersistent(true);
+                    messageProperty.Persistent = true;
                     channel.BasicPublish(exchageName, routingKey, messageProperty, data);
                 }
                 if (onSendResult != null)

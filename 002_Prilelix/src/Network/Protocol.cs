@@ -5,6 +5,7 @@ using Prilelix.Network;
 using System.Net.Json;
 using System.Timers;
 using System.Threading;
+using RabbitMQ.Client;
 
 namespace Prilelix.Network
 {
