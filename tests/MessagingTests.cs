@@ -12,6 +12,20 @@ namespace Tests
     public class MessagingTests
     {
         [Fact]
+        public void ConnectAnswersTrueFromTheBrokerAndFalseWhereNoneListens()
+        {
+            Broker.Connect().dispose();
+
+            GPushWrapper client = new GPushWrapper("127.0.0.1", "/", Broker.FreePort());
+            List<bool> results = new List<bool>();
+            CountdownEvent answered = new CountdownEvent(1);
+            client.onConnect += connected => { results.Add(connected); answered.Signal(); };
+            client.connect();
+            Broker.Wait(answered);
+            Assert.Equal(new[] { false }, results);
+        }
+
+        [Fact]
         public void TextReachesEachTargetWithSenderAndText()
         {
             string first = Broker.NewID(), second = Broker.NewID(), sender = Broker.NewID();
@@ -37,6 +51,90 @@ namespace Tests
             firstClient.dispose();
             secondClient.dispose();
             sending.dispose();
+        }
+
+        [Fact]
+        public void FileInPartsArrivesWhole()
+        {
+            GPushWrapper client = Broker.Connect();
+            string userID = Broker.NewID();
+            client.startConsume(userID);
+            Broker.WaitForConsumer(userID);
+            SendFileAndCheck(client, userID, false);
+            client.dispose();
+        }
+
+        [Fact]
+        public void TempUserConsumesItsQueue()
+        {
+            GPushWrapper client = Broker.Connect();
+            string userID = client.startConsumeWithTempUser();
+            Assert.Equal(10, userID.Length);
+            SendFileAndCheck(client, userID, false);
+            client.dispose();
+        }
+
+        [Fact]
+        public void GroupFileReachesEachMember()
+        {
+            string group = Broker.NewID(), member = Broker.NewID(), other = Broker.NewID();
+            GPushWrapper client = Broker.Connect();
+            client.startConsume(member);
+            Broker.WaitForConsumer(member);
+            // The push server keeps the group's exchange and binds its members' queues to it.
+            using (IConnection connection = Broker.Open())
+            using (IModel model = connection.CreateModel())
+            {
+                model.ExchangeDeclare(Broker.Product + "." + group, "fanout", false, true, null);
+                model.QueueDeclare(Broker.Product + "." + other, true, false, false, AMQPClient.ququeArgs);
+                model.QueueBind(Broker.Product + "." + member, Broker.Product + "." + group, "");
+                model.QueueBind(Broker.Product + "." + other, Broker.Product + "." + group, "");
+            }
+
+            SendFileAndCheck(client, group, true);
+            Broker.WaitForQueue(other, queue => queue.MessageCount == 3);
+            client.dispose();
+        }
+
+        // Sends a file of three parts to targetID and checks what the client, consuming as its target, gets.
+        static void SendFileAndCheck(GPushWrapper client, string targetID, bool isGroup)
+        {
+            byte[] data = new byte[102400 * 2 + 5000];
+            new Random().NextBytes(data);
+            string path = Path.Combine(Path.GetTempPath(), Guid.NewGuid().ToString("N") + ".bin");
+            File.WriteAllBytes(path, data);
+
+            List<string> parts = new List<string>(), sentParts = new List<string>(), files = new List<string>();
+            CountdownEvent received = new CountdownEvent(1), sent = new CountdownEvent(3);
+            client.onRecevingFile += (from, to, fileName, nowIdx, totalcount, extraText, sentTime, group) => { lock (parts) parts.Add(nowIdx + "/" + totalcount); };
+            client.onReceiveFile += (from, to, fileName, filePath, extraText, sentTime, group) =>
+            {
+                lock (files) files.Add(string.Join(" ", from, to, fileName, extraText, group, Convert.ToBase64String(File.ReadAllBytes(filePath)) == Convert.ToBase64String(data)));
+                received.Signal();
+            };
+            client.onSendFileFinish += (from, to, result, sendingIdx, totalCnt, fileName, group) => { lock (sentParts) sentParts.Add(result + " " + sendingIdx + "/" + totalCnt); sent.Signal(); };
+            client.sendFile(targetID, "sender", path, "extra", isGroup);
+            Broker.Wait(received);
+            Broker.Wait(sent);
+
+            Assert.Equal(new[] { "0/3", "1/3", "2/3" }, parts.OrderBy(p => p));
+            Assert.Equal(new[] { string.Join(" ", "sender", targetID, Path.GetFileName(path), "extra", isGroup, true) }, files);
+            Assert.Equal(new[] { "True 0/3", "True 1/3", "True 2/3" }, sentParts.OrderBy(p => p));
+        }
+
+        [Fact]
+        public void DisconnectEndsTheConsumerAndTheConnection()
+        {
+            GPushWrapper client = Broker.Connect();
+            string userID = Broker.NewID();
+            client.startConsume(userID);
+            Broker.WaitForConsumer(userID);
+            CountdownEvent consumeFinished = new CountdownEvent(1), disconnected = new CountdownEvent(1);
+            client.onConsumeFinish += () => consumeFinished.Signal();
+            client.onDisconnect += e => disconnected.Signal();
+            client.disconnect();
+            Broker.Wait(consumeFinished);
+            Broker.Wait(disconnected);
         }
     }
 }

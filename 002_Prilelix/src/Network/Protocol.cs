@@ -271,7 +271,7 @@ namespace Prilelix.Network
                     int len2 = 10;
                     string key = Guid.NewGuid().ToString("N").Substring(0, len2);
                     sendFileEventKey.Add(key, filePacket);
-                    sc.sendDataWithEvent(projectID + "." + targetID[0], isGroup ? projectID + "." + targetID : exchangeName, "", Packet.createPacket(filePacket.ToString(), buffer), key, false);
+                    sc.sendDataWithEvent(projectID + "." + targetID[0], isGroup ? projectID + "." + targetID[0] : exchangeName, "", Packet.createPacket(filePacket.ToString(), buffer), key, false);
                 }
                 fs.Close();
 
