@@ -19,9 +19,9 @@ namespace Tests
             return Guid.NewGuid().ToString("N").Substring(0, 10);
         }
 
-        public static GPushWrapper Connect(string host = "localhost", int port = 5672)
+        public static GPushWrapper Connect()
         {
-            GPushWrapper client = new GPushWrapper(host, "/", port);
+            GPushWrapper client = new GPushWrapper("localhost", "/");
             bool connected = false;
             CountdownEvent answered = new CountdownEvent(1);
             client.onConnect += result => { connected = result; answered.Signal(); };

@@ -109,7 +109,7 @@ namespace Tests
             client.onRecevingFile += (from, to, fileName, nowIdx, totalcount, extraText, sentTime, group) => { lock (parts) parts.Add(nowIdx + "/" + totalcount); };
             client.onReceiveFile += (from, to, fileName, filePath, extraText, sentTime, group) =>
             {
-                lock (files) files.Add(string.Join(" ", from, to, fileName, extraText, group, Convert.ToBase64String(File.ReadAllBytes(filePath)) == Convert.ToBase64String(data)));
+                lock (files) files.Add(string.Join(" ", from, to, fileName, extraText, group, File.ReadAllBytes(filePath).SequenceEqual(data)));
                 received.Signal();
             };
             client.onSendFileFinish += (from, to, result, sendingIdx, totalCnt, fileName, group) => { lock (sentParts) sentParts.Add(result + " " + sendingIdx + "/" + totalCnt); sent.Signal(); };
