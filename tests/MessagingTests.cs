@@ -17,12 +17,15 @@ namespace Tests
             Broker.Connect().dispose();
 
             GPushWrapper client = new GPushWrapper("127.0.0.1", "/", Broker.FreePort());
+            GPushWrapper wrongPassword = new GPushWrapper("localhost", "/", 5672, Broker.Product, "guest", "wrong");
             List<bool> results = new List<bool>();
-            CountdownEvent answered = new CountdownEvent(1);
-            client.onConnect += connected => { results.Add(connected); answered.Signal(); };
+            CountdownEvent answered = new CountdownEvent(2);
+            client.onConnect += connected => { lock (results) results.Add(connected); answered.Signal(); };
+            wrongPassword.onConnect += connected => { lock (results) results.Add(connected); answered.Signal(); };
             client.connect();
+            wrongPassword.connect();
             Broker.Wait(answered);
-            Assert.Equal(new[] { false }, results);
+            Assert.Equal(new[] { false, false }, results);
         }
 
         [Fact]
@@ -62,6 +65,14 @@ namespace Tests
             Broker.WaitForConsumer(userID);
             SendFileAndCheck(client, userID, false);
             client.dispose();
+
+            // Without a connection the send fails in its own thread, leaving the process up and the file free.
+            string path = Path.GetTempFileName();
+            new GPushWrapper("localhost", "/").sendFile(userID, "sender", path, "");
+            Thread.Sleep(1000);
+            using (File.Open(path, FileMode.Open, FileAccess.ReadWrite, FileShare.None))
+            {
+            }
         }
 
         [Fact]

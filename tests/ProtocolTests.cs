@@ -53,6 +53,13 @@ namespace Tests
                 protocol.passReceiveData(Packet.createPacket(header, part));
             }
             Assert.Equal(new[] { "2/3", "0/3", "1/3", "a.bin True" }, got);
+
+            // An empty file is sent as one part with no body.
+            data = new byte[0];
+            got.Clear();
+            protocol.passReceiveData(Packet.createPacket("{\"fileName\":\"empty.bin\",\"fileLength\":0,\"filePartIndex\":0,\"filePartCount\":0,\"key\":\"" + Guid.NewGuid().ToString("N")
+                + "\",\"type\":3,\"from\":\"kim\",\"to\":\"lee\",\"extraText\":\"\",\"isGroup\":false,\"sendTimeStamp\":0}", data));
+            Assert.Equal(new[] { "0/0", "empty.bin True" }, got);
         }
 
         [Fact]

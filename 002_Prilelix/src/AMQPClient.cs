@@ -159,7 +159,10 @@ namespace Prilelix
                 {
                     amqpClient.onConsume(queueName, body.ToArray());
                 }
-                amqpClient.channel.BasicAck(deliveryTag, false);
+                lock (amqpClient.channel)
+                {
+                    amqpClient.channel.BasicAck(deliveryTag, false);
+                }
             }
 
             public void HandleModelShutdown(object model, ShutdownEventArgs reason)

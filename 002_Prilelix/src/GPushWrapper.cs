@@ -19,10 +19,10 @@ namespace Prilelix
         }
 
         public static string gpushURL = "http://push.example:9000/";
-        public GPushWrapper(string rabitMQhost, string rabitMQVhost, int port = 5672, string _ProductID = "schoolbox")
+        public GPushWrapper(string rabitMQhost, string rabitMQVhost, int port = 5672, string _ProductID = "schoolbox", string rabitMQUser = "guest", string rabitMQPassword = "guest")
         {
             projectID = _ProductID;
-            amqpClient = new AMQPClient(rabitMQhost, rabitMQVhost, port, "guest","guest");
+            amqpClient = new AMQPClient(rabitMQhost, rabitMQVhost, port, rabitMQUser, rabitMQPassword);
             amqpClient.onConnect += new AMQPClient.onConnectEvent(stompClient_onConnect);
             amqpClient.onConsume += new AMQPClient.onConsumeEvent(stompClient_onConsume);
             amqpClient.onConsumeFinish += new AMQPClient.onConsumeFinishEvent(stompClient_onConsumeFinish);

@@ -12,9 +12,11 @@ namespace Prilelix
         public static string HttpGet(string URI)
         {
             WebRequest req = WebRequest.Create(URI);
-            WebResponse resp = req.GetResponse();
-            StreamReader sr = new StreamReader(resp.GetResponseStream());
-            return sr.ReadToEnd().Trim();
+            using (WebResponse resp = req.GetResponse())
+            using (StreamReader sr = new StreamReader(resp.GetResponseStream()))
+            {
+                return sr.ReadToEnd().Trim();
+            }
         }
 
         public static string HttpPost(string URI, string Parameters)
@@ -27,13 +29,18 @@ namespace Prilelix
             //Post'ed Faked Forms should be name=value&
             byte[] bytes = System.Text.Encoding.ASCII.GetBytes(Parameters);
             req.ContentLength = bytes.Length;
-            System.IO.Stream os = req.GetRequestStream();
-            os.Write(bytes, 0, bytes.Length); //Push it out there
-            os.Close();
-            System.Net.WebResponse resp = req.GetResponse();
-            if (resp == null) return null;
-            System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream());
-            return sr.ReadToEnd().Trim();
+            using (System.IO.Stream os = req.GetRequestStream())
+            {
+                os.Write(bytes, 0, bytes.Length); //Push it out there
+            }
+            using (System.Net.WebResponse resp = req.GetResponse())
+            {
+                if (resp == null) return null;
+                using (System.IO.StreamReader sr = new System.IO.StreamReader(resp.GetResponseStream()))
+                {
+                    return sr.ReadToEnd().Trim();
+                }
+            }
         }
     }
 }

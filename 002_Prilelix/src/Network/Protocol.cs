@@ -44,26 +44,32 @@ namespace Prilelix.Network
 
         void sc_onSendResult(string eventKey, bool result)
         {
-            if (sendTextEventKey.ContainsKey(eventKey))
+            lock (sendTextEventKey)
             {
-                if (onSendTextFinish != null)
+                if (sendTextEventKey.ContainsKey(eventKey))
                 {
-                    JsonObjectCollection response = sendTextEventKey[eventKey];
-                    onSendTextFinish((String)response["from"].GetValue(),(String)response["to"].GetValue(),result,(String)response["data"].GetValue(),((JsonBooleanValue)response["isGroup"]).Value.Value);
+                    if (onSendTextFinish != null)
+                    {
+                        JsonObjectCollection response = sendTextEventKey[eventKey];
+                        onSendTextFinish((String)response["from"].GetValue(),(String)response["to"].GetValue(),result,(String)response["data"].GetValue(),((JsonBooleanValue)response["isGroup"]).Value.Value);
+                    }
+                    sendTextEventKey.Remove(eventKey);
                 }
-                sendTextEventKey.Remove(eventKey);
             }
             
-            if (sendFileEventKey.ContainsKey(eventKey))
+            lock (sendFileEventKey)
             {
-                if (onSendFileFinish != null)
+                if (sendFileEventKey.ContainsKey(eventKey))
                 {
-                    JsonObjectCollection response = sendFileEventKey[eventKey];
-                    onSendFileFinish((String)response["from"].GetValue(), (String)response["to"].GetValue(), result,(int)((JsonNumericValue)response["filePartIndex"]).Value,(int)((JsonNumericValue)response["filePartCount"]).Value,(String)response["fileName"].GetValue(),
-                        ((JsonBooleanValue)response["isGroup"]).Value.Value
-                        );
+                    if (onSendFileFinish != null)
+                    {
+                        JsonObjectCollection response = sendFileEventKey[eventKey];
+                        onSendFileFinish((String)response["from"].GetValue(), (String)response["to"].GetValue(), result,(int)((JsonNumericValue)response["filePartIndex"]).Value,(int)((JsonNumericValue)response["filePartCount"]).Value,(String)response["fileName"].GetValue(),
+                            ((JsonBooleanValue)response["isGroup"]).Value.Value
+                            );
+                    }
+                    sendFileEventKey.Remove(eventKey);
                 }
-                sendFileEventKey.Remove(eventKey);
             }
         }
 
@@ -84,6 +90,7 @@ namespace Prilelix.Network
             byte[] extraData;
             if (Packet.readPacket(data, out headerData, out extraData))
             {
+                if (extraData == null) extraData = new byte[0]; // an empty file's part has no body
                 JsonTextParser parser = new JsonTextParser();
                 JsonObjectCollection collection = (JsonObjectCollection)parser.Parse(headerData);
                 long sendtimestamp = (long)(((JsonNumericValue)collection["sendTimeStamp"]).Value);
@@ -110,52 +117,58 @@ namespace Prilelix.Network
                 else if (((JsonNumericValue)collection["type"]).Value == 3)
                 {
                     string fileName = (String)collection["fileName"].GetValue();
-                    int fileLength = (int)(((JsonNumericValue)collection["fileLength"]).Value);
+                    long fileLength = (long)(((JsonNumericValue)collection["fileLength"]).Value);
                     int filePartIndex = (int)(((JsonNumericValue)collection["filePartIndex"]).Value);
                     int filePartCount = (int)(((JsonNumericValue)collection["filePartCount"]).Value);
                     string key = (String)collection["key"].GetValue();
                     string tempFilePath = System.IO.Path.GetTempPath()+System.IO.Path.GetFileName(key);
 
                     System.IO.FileStream fs = null;
-                    if (!System.IO.File.Exists(tempFilePath))
-                    {
-                        System.IO.FileOptions options = System.IO.FileOptions.RandomAccess;
-                        fs = System.IO.File.Create(tempFilePath, filePartSize, options);
-                        fs.SetLength(fileLength + filePartCount);                       
-                        fs.Seek(fileLength, System.IO.SeekOrigin.Begin);
-                        fs.Write(new byte[filePartCount], 0, filePartCount);
-
-                    }
-                    else
-                    {
-                        fs = System.IO.File.Open(tempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
-                    }
-
-                    fs.Seek(filePartIndex * filePartSize, System.IO.SeekOrigin.Begin);
-                    fs.Write(extraData, 0, extraData.Length);
-                    fs.Seek(fileLength + filePartIndex, System.IO.SeekOrigin.Begin);
-                    fs.WriteByte(0x01);
-
-
-                    byte[] readBuffer = new byte[filePartCount];
-                    fs.Seek(fileLength, System.IO.SeekOrigin.Begin);
-                    fs.Read(readBuffer, 0, filePartCount);
                     bool fileComplete = true;
-                    for (int i = 0; i < filePartCount; i++)
+                    try
                     {
-                        if (readBuffer[i] != 0x01)
+                        if (!System.IO.File.Exists(tempFilePath))
                         {
-                            fileComplete = false;
-                            break;
-                        }
-                    }
+                            System.IO.FileOptions options = System.IO.FileOptions.RandomAccess;
+                            fs = System.IO.File.Create(tempFilePath, filePartSize, options);
+                            fs.SetLength(fileLength + filePartCount);                       
+                            fs.Seek(fileLength, System.IO.SeekOrigin.Begin);
+                            fs.Write(new byte[filePartCount], 0, filePartCount);
 
-                    if (fileComplete)
-                    {
-                        fs.SetLength(fileLength);
+                        }
+                        else
+                        {
+                            fs = System.IO.File.Open(tempFilePath, System.IO.FileMode.Open, System.IO.FileAccess.ReadWrite);
+                        }
+
+                        fs.Seek((long)filePartIndex * filePartSize, System.IO.SeekOrigin.Begin);
+                        fs.Write(extraData, 0, extraData.Length);
+                        fs.Seek(fileLength + filePartIndex, System.IO.SeekOrigin.Begin);
+                        fs.WriteByte(0x01);
+
+
+                        byte[] readBuffer = new byte[filePartCount];
+                        fs.Seek(fileLength, System.IO.SeekOrigin.Begin);
+                        fs.Read(readBuffer, 0, filePartCount);
+                        for (int i = 0; i < filePartCount; i++)
+                        {
+                            if (readBuffer[i] != 0x01)
+                            {
+                                fileComplete = false;
+                                break;
+                            }
+                        }
+
+                        if (fileComplete)
+                        {
+                            fs.SetLength(fileLength);
+                        }
+                        fs.Flush();
                     }
-                    fs.Flush();
-                    fs.Close();
+                    finally
+                    {
+                        if (fs != null) fs.Close();
+                    }
                     
 
                     if (onRecevingFile != null)
@@ -179,6 +192,7 @@ namespace Prilelix.Network
         {
             System.Threading.Thread th = new System.Threading.Thread(delegate()
             {
+                string key = "";
                 try
                 {
                     JsonObjectCollection textPacket = new JsonObjectCollection();
@@ -190,8 +204,11 @@ namespace Prilelix.Network
                     textPacket.Add(new JsonNumericValue("version", 1));
                     textPacket.Add(new JsonNumericValue("sendTimeStamp", currentTimeMillis()));
                     int len = 10;
-                    string key = Guid.NewGuid().ToString("N").Substring(0, len);
-                    sendTextEventKey[key] = textPacket;
+                    key = Guid.NewGuid().ToString("N").Substring(0, len);
+                    lock (sendTextEventKey)
+                    {
+                        sendTextEventKey[key] = textPacket;
+                    }
                     lock (sc.channel)
                     {
                         foreach (string userID in targetID)
@@ -202,7 +219,7 @@ namespace Prilelix.Network
                 }
                 catch (Exception e)
                 {
-
+                    sc_onSendResult(key, false);
                 }
             });
             th.Start();
@@ -212,7 +229,13 @@ namespace Prilelix.Network
         {
             System.Threading.Thread th = new System.Threading.Thread(delegate()
             {
-                fileSendThread(sc, projectID, targetID, from, filePath, extraText, isGroup);
+                try
+                {
+                    fileSendThread(sc, projectID, targetID, from, filePath, extraText, isGroup);
+                }
+                catch (Exception e)
+                {
+                }
             });
             th.Start();
         }
@@ -221,16 +244,16 @@ namespace Prilelix.Network
             //targetID는 개인의 id 또는 Group의 id..
             string fileName = System.IO.Path.GetFileName(filePath);
             System.IO.FileInfo fi = new System.IO.FileInfo(filePath);
-            int fileLength = (Int32)fi.Length;
+            long fileLength = fi.Length;
 
             byte[] buffer = new byte[Protocol.filePartSize];
             System.IO.FileStream fs = System.IO.File.OpenRead(filePath);
+            int len = 10;
+            string eventKey = Guid.NewGuid().ToString("N").Substring(0, len);
+            string exchangeName = Guid.NewGuid().ToString("N").Substring(0, len);
 
+            try
             {
-                int len = 10;
-                string eventKey = Guid.NewGuid().ToString("N").Substring(0, len);
-                string exchangeName = Guid.NewGuid().ToString("N").Substring(0, len);
-
                 //create random echange 
                 lock (sc.channel)
                 {
@@ -244,7 +267,7 @@ namespace Prilelix.Network
                 
                 
 
-                for (int i = 0; i < fileLength || i == 0; i += Protocol.filePartSize)
+                for (long i = 0; i < fileLength || i == 0; i += Protocol.filePartSize)
                 {
                     JsonObjectCollection filePacket = new JsonObjectCollection();
 
@@ -254,7 +277,7 @@ namespace Prilelix.Network
                     filePacket.Add(new JsonNumericValue("filePartIndex", i / Protocol.filePartSize));
                     filePacket.Add(new JsonStringValue("to", targetID[0]));
                     filePacket.Add(new JsonBooleanValue("isGroup", isGroup));
-                    int cnt = fileLength / Protocol.filePartSize + 1;
+                    int cnt = (int)(fileLength / Protocol.filePartSize + 1);
                     if (fileLength % Protocol.filePartSize == 0) cnt -= 1;
                     filePacket.Add(new JsonNumericValue("filePartCount",cnt));
                     filePacket.Add(new JsonStringValue("key", eventKey));
@@ -270,9 +293,15 @@ namespace Prilelix.Network
                     
                     int len2 = 10;
                     string key = Guid.NewGuid().ToString("N").Substring(0, len2);
-                    sendFileEventKey.Add(key, filePacket);
+                    lock (sendFileEventKey)
+                    {
+                        sendFileEventKey.Add(key, filePacket);
+                    }
                     sc.sendDataWithEvent(projectID + "." + targetID[0], isGroup ? projectID + "." + targetID[0] : exchangeName, "", Packet.createPacket(filePacket.ToString(), buffer), key, false);
                 }
+            }
+            finally
+            {
                 fs.Close();
 
                 lock (sc.channel)
