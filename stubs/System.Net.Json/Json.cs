@@ -1,5 +1,5 @@
 // Stands in for the System.Net.Json library, which no package registry serves: only the members
-// that 002_Prilelix/src/Network/Protocol.cs calls. Parsing and writing are handed on to Newtonsoft.Json.
+// that Prilelix/Network/Protocol.cs calls. Parsing and writing are handed on to Newtonsoft.Json.
 using System.Collections.Generic;
 using System.IO;
 using Newtonsoft.Json;
