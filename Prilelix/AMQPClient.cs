@@ -129,7 +129,7 @@ namespace Prilelix
             public AMQPClient amqpClient;
             public string queueName;
             public string exchangeName = null;
-            public string rk;
+            public string routingKey;
             public IModel Model
             {
                 get
@@ -182,7 +182,7 @@ namespace Prilelix
                         amqpClient.channel.QueueDeclare(queueName, true, false, false, ququeArgs);
                         if (exchangeName != null)
                         {
-                            amqpClient.channel.QueueBind(queueName, exchangeName, rk);
+                            amqpClient.channel.QueueBind(queueName, exchangeName, routingKey);
                         }
                         amqpClient.channel.BasicConsume(queueName, false, this);
                     }
@@ -204,7 +204,7 @@ namespace Prilelix
             thread.Start();
         }
 
-        public void startConsumeWithDirectBind(string exchangeName, string rk ,string queueName)
+        public void startConsumeWithDirectBind(string exchangeName, string routingKey ,string queueName)
         {
             lock (channel)
             {
@@ -216,7 +216,7 @@ namespace Prilelix
             System.Threading.Thread thread = new System.Threading.Thread(th.Thread);
 
             th.amqpClient = this;
-            th.rk = rk;
+            th.routingKey = routingKey;
             th.exchangeName = exchangeName;
             thread.Start();
         }

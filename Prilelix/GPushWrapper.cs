@@ -23,10 +23,10 @@ namespace Prilelix
         {
             projectID = _ProductID;
             amqpClient = new AMQPClient(rabitMQhost, rabitMQVhost, port, rabitMQUser, rabitMQPassword);
-            amqpClient.onConnect += new AMQPClient.onConnectEvent(stompClient_onConnect);
-            amqpClient.onConsume += new AMQPClient.onConsumeEvent(stompClient_onConsume);
-            amqpClient.onConsumeFinish += new AMQPClient.onConsumeFinishEvent(stompClient_onConsumeFinish);
-            amqpClient.onDisconnect += new AMQPClient.onDisconnectEvent(stompClient_onDisconnect);
+            amqpClient.onConnect += new AMQPClient.onConnectEvent(amqpClient_onConnect);
+            amqpClient.onConsume += new AMQPClient.onConsumeEvent(amqpClient_onConsume);
+            amqpClient.onConsumeFinish += new AMQPClient.onConsumeFinishEvent(amqpClient_onConsumeFinish);
+            amqpClient.onDisconnect += new AMQPClient.onDisconnectEvent(amqpClient_onDisconnect);
             protocol = new Network.Protocol(amqpClient);
             protocol.onReceiveText += new Network.Protocol.OnReceiveTextEvent(protocol_onReceiveText);
             protocol.onRecevingFile += new Network.Protocol.OnRecevingFileEvent(protocol_onRecevingFile);
@@ -93,7 +93,7 @@ namespace Prilelix
         public delegate void onDisconnectEvent(ShutdownEventArgs e);
         public event onDisconnectEvent onDisconnect;
 
-        void stompClient_onDisconnect(ShutdownEventArgs e)
+        void amqpClient_onDisconnect(ShutdownEventArgs e)
         {
             if (onDisconnect != null)
             {
@@ -104,7 +104,7 @@ namespace Prilelix
         public delegate void onConsumeFinishEvent();
         public event onConsumeFinishEvent onConsumeFinish;
 
-        void stompClient_onConsumeFinish()
+        void amqpClient_onConsumeFinish()
         {
             if (onConsumeFinish != null)
             {
@@ -112,14 +112,14 @@ namespace Prilelix
             }
         }
 
-        void stompClient_onConsume(string queueName, byte[] data)
+        void amqpClient_onConsume(string queueName, byte[] data)
         {
             protocol.passReceiveData(data);
         }
 
         public delegate void onConnectEvent(bool connected);
         public event onConnectEvent onConnect;
-        void stompClient_onConnect(bool connected)
+        void amqpClient_onConnect(bool connected)
         {
             if (onConnect != null)
             {

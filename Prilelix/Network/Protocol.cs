@@ -11,15 +11,15 @@ namespace Prilelix.Network
 {
     class Protocol
     {
-        AMQPClient sc;
+        AMQPClient amqpClient;
 
         Dictionary<string, JsonObjectCollection> sendTextEventKey = new Dictionary<string, JsonObjectCollection>();
         Dictionary<string, JsonObjectCollection> sendFileEventKey = new Dictionary<string, JsonObjectCollection>();
 
-        public Protocol(AMQPClient sc)
+        public Protocol(AMQPClient amqpClient)
         {
-            sc.onSendResult += new AMQPClient.onSendResultEvent(sc_onSendResult);
-            this.sc = sc;
+            amqpClient.onSendResult += new AMQPClient.onSendResultEvent(amqpClient_onSendResult);
+            this.amqpClient = amqpClient;
         }
 
         
@@ -42,7 +42,7 @@ namespace Prilelix.Network
             return (long)((DateTime.UtcNow - Jan1st1970).TotalMilliseconds);
         }
 
-        void sc_onSendResult(string eventKey, bool result)
+        void amqpClient_onSendResult(string eventKey, bool result)
         {
             lock (sendTextEventKey)
             {
@@ -209,17 +209,17 @@ namespace Prilelix.Network
                     {
                         sendTextEventKey[key] = textPacket;
                     }
-                    lock (sc.channel)
+                    lock (amqpClient.channel)
                     {
                         foreach (string userID in targetID)
                         {
-                            sc.SendMQMessage(projectID + "." + targetID[0], projectID, userID, Packet.createPacket(textPacket.ToString(), null), key, false);
+                            amqpClient.SendMQMessage(projectID + "." + targetID[0], projectID, userID, Packet.createPacket(textPacket.ToString(), null), key, false);
                         }
                     }
                 }
                 catch (Exception e)
                 {
-                    sc_onSendResult(key, false);
+                    amqpClient_onSendResult(key, false);
                 }
             });
             th.Start();
@@ -231,7 +231,7 @@ namespace Prilelix.Network
             {
                 try
                 {
-                    fileSendThread(sc, projectID, targetID, from, filePath, extraText, isGroup);
+                    fileSendThread(amqpClient, projectID, targetID, from, filePath, extraText, isGroup);
                 }
                 catch (Exception e)
                 {
@@ -239,7 +239,7 @@ namespace Prilelix.Network
             });
             th.Start();
         }
-        private void fileSendThread(AMQPClient sc, string projectID, string[] targetID, string myID, string filePath, string extraText, bool isGroup = false)
+        private void fileSendThread(AMQPClient amqpClient, string projectID, string[] targetID, string myID, string filePath, string extraText, bool isGroup = false)
         {
             //targetID는 개인의 id 또는 Group의 id..
             string fileName = System.IO.Path.GetFileName(filePath);
@@ -255,13 +255,13 @@ namespace Prilelix.Network
             try
             {
                 //create random echange 
-                lock (sc.channel)
+                lock (amqpClient.channel)
                 {
-                    sc.channel.ExchangeDeclare(exchangeName, "fanout"); //임시 익스체인지
+                    amqpClient.channel.ExchangeDeclare(exchangeName, "fanout"); //임시 익스체인지
                     foreach (String userID in targetID)
                     {
-                        sc.channel.QueueDeclare(projectID + "." + userID, true, false, false, AMQPClient.ququeArgs);
-                        sc.channel.QueueBind(projectID + "." + userID, exchangeName, "");
+                        amqpClient.channel.QueueDeclare(projectID + "." + userID, true, false, false, AMQPClient.ququeArgs);
+                        amqpClient.channel.QueueBind(projectID + "." + userID, exchangeName, "");
                     }
                 }
                 
@@ -297,16 +297,16 @@ namespace Prilelix.Network
                     {
                         sendFileEventKey.Add(key, filePacket);
                     }
-                    sc.sendDataWithEvent(projectID + "." + targetID[0], isGroup ? projectID + "." + targetID[0] : exchangeName, "", Packet.createPacket(filePacket.ToString(), buffer), key, false);
+                    amqpClient.sendDataWithEvent(projectID + "." + targetID[0], isGroup ? projectID + "." + targetID[0] : exchangeName, "", Packet.createPacket(filePacket.ToString(), buffer), key, false);
                 }
             }
             finally
             {
                 fs.Close();
 
-                lock (sc.channel)
+                lock (amqpClient.channel)
                 {
-                    sc.channel.ExchangeDelete(exchangeName);
+                    amqpClient.channel.ExchangeDelete(exchangeName);
                 }
             }
         }
