@@ -137,12 +137,12 @@ namespace Elratro
 
         public static void Height_Ani(UIElement p_Ui, double _target)
         {
-            var _DoubleAnicontrol_width = new DoubleAnimation();
-            _DoubleAnicontrol_width.To = _target;
+            var _DoubleAnicontrol_height = new DoubleAnimation();
+            _DoubleAnicontrol_height.To = _target;
 
-            _DoubleAnicontrol_width.Duration = new Duration(TimeSpan.Parse("0:0:0.5"));
+            _DoubleAnicontrol_height.Duration = new Duration(TimeSpan.Parse("0:0:0.5"));
 
-            p_Ui.BeginAnimation(FrameworkElement.HeightProperty, _DoubleAnicontrol_width);
+            p_Ui.BeginAnimation(FrameworkElement.HeightProperty, _DoubleAnicontrol_height);
 
         }
 
@@ -786,20 +786,20 @@ namespace Elratro
         //각도 구하기.
         public static double getAngle(double x1, double y1, double x2, double y2)
         {
-            double angleLE270 = x2 - x1;
-            double angleLE180 = y2 - y1;
+            double dx = x2 - x1;
+            double dy = y2 - y1;
             // Atan2 gives -π..π, which is converted to degrees and shifted into [0, 360). For
             // example, (0,0) to (1,-1) gives atan2(-1,1) = -45°, returned as 315. Identical points
             // give 0. In WPF coordinates, where y grows downward, 90 points straight down.
-            double angleLE90 = Math.Atan2(angleLE180, angleLE270);
-            double radians = angleLE90 * 180 / Math.PI;
+            double radians = Math.Atan2(dy, dx);
+            double degrees = radians * 180 / Math.PI;
 
 
-            if (radians < 0)
+            if (degrees < 0)
             {
-                radians = 360 + radians;
+                degrees = 360 + degrees;
             }
-            return radians;
+            return degrees;
         }
 
         //각도 구하기.
@@ -808,17 +808,17 @@ namespace Elratro
             // This measures from the second point toward the first, so the result differs from
             // getAngle's by 180. For example, (0,0),(1,0) gives atan2(0,-1) = 180, where getAngle
             // gives 0.
-            double angleLE270 = x1 - x2;
-            double angleLE180 = y1 - y2;
-            double angleLE90 = Math.Atan2(angleLE180, angleLE270);
-            double radians = angleLE90 * 180 / Math.PI;
+            double dx = x1 - x2;
+            double dy = y1 - y2;
+            double radians = Math.Atan2(dy, dx);
+            double degrees = radians * 180 / Math.PI;
 
 
-            if (radians < 0)
+            if (degrees < 0)
             {
-                radians = 360 + radians;
+                degrees = 360 + degrees;
             }
-            return radians;
+            return degrees;
         }
 
         
