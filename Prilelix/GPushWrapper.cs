@@ -148,8 +148,7 @@ namespace Prilelix
 
         public string startConsumeWithTempUser()
         {
-            int len = 10;
-            string userID = Guid.NewGuid().ToString("N").Substring(0, len);
+            string userID = Guid.NewGuid().ToString("N").Substring(0, 10);
             amqpClient.startConsume(projectID + "." + userID);
             return userID;
         }

@@ -203,8 +203,7 @@ namespace Prilelix.Network
                     textPacket.Add(new JsonNumericValue("type", 1));//1: text , 2: file
                     textPacket.Add(new JsonNumericValue("version", 1));
                     textPacket.Add(new JsonNumericValue("sendTimeStamp", currentTimeMillis()));
-                    int len = 10;
-                    key = Guid.NewGuid().ToString("N").Substring(0, len);
+                    key = Guid.NewGuid().ToString("N").Substring(0, 10);
                     lock (sendTextEventKey)
                     {
                         sendTextEventKey[key] = textPacket;
@@ -291,8 +290,7 @@ namespace Prilelix.Network
                         Array.Resize(ref buffer, readBytes);
                     filePacket.Add(new JsonNumericValue("partLength", readBytes));
                     
-                    int len2 = 10;
-                    string key = Guid.NewGuid().ToString("N").Substring(0, len2);
+                    string key = Guid.NewGuid().ToString("N").Substring(0, len);
                     lock (sendFileEventKey)
                     {
                         sendFileEventKey.Add(key, filePacket);
